@@ -33,13 +33,14 @@ public class EnemySpawner : MonoBehaviour
     public Transform obelisk;
 
     /// <summary>
-    /// Scout counts are static and shared by every spawner and creature, and are not reset when a
-    /// scene reloads.
+    /// Scout counts are static and shared by every spawner and creature; the count starts from zero
+    /// when a level's spawners start.
     /// </summary>
     public static int currentScoutsCount = 0;
     public static int totalScoutsCount = 10;
     void Start()
     {
+        currentScoutsCount = 0;
         enemies = new List<Enemy>();
         scouts = new List<Enemy>();
     }
