@@ -12,13 +12,13 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(Object target, float at)> destroys = new List<(Object, float)>();
+        static readonly List<(Object target, double at)> destroys = new List<(Object, double)>();
         static HashSet<(BoxCollider2D, BoxCollider2D)> contacts = new HashSet<(BoxCollider2D, BoxCollider2D)>();
         static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static string requestedScene;
         static int frame;
-        internal static float scaledTime;
+        internal static double scaledTime;
 
         public static string SceneName { get; private set; }
         public static float SecondsPlayed { get; private set; }
@@ -225,7 +225,7 @@ namespace UnityEngine
         internal IEnumerator routine;
         internal bool done;
         internal int frame;
-        internal float resumeAt;
+        internal double resumeAt;
     }
 
     public class WaitForSeconds
