@@ -17,8 +17,8 @@ while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         case "wait": Scenes.Run(float.Parse(words[1])); break;
         case "hold": Scenes.Hold(words[1], float.Parse(words[2])); break;
         case "click": UnityEngine.Object.FindObjectsOfType<StartInterface>().FirstOrDefault()?.DoActionButton(int.Parse(words[1])); break;
-        case "continue": if (PlayerAction.Instance.Win.activeSelf) PlayerAction.Instance.WinCountinue(); break;
-        case "sound": SoundManager.Instance.SwitchSound(words[1] == "on"); break;
+        case "continue": if (PlayerAction.Instance != null && PlayerAction.Instance.Win.activeSelf) PlayerAction.Instance.WinCountinue(); break;
+        case "sound": if (SoundManager.Instance != null) SoundManager.Instance.SwitchSound(words[1] == "on"); break;
         default: Console.WriteLine("commands: wait S | hold K[+K] S | click N | continue | sound on|off"); continue;
     }
     Console.WriteLine(State());

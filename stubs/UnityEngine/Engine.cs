@@ -30,7 +30,7 @@ namespace UnityEngine
         /// <summary>Keeps an object tree out of the scene, as a prefab; call before adding to it.</summary>
         public static void KeepAsPrefab(GameObject prefab) => prefab.isPrefab = true;
 
-        public static void Print(string line) => Console.WriteLine(line);
+        internal static void Print(string line) => Console.WriteLine(line);
 
         /// <summary>Destroys every object and builds the named scene at once.</summary>
         public static void Load(string name)
