@@ -17,10 +17,9 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        public string lastTrigger;
+        internal readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        internal string lastTrigger;
         public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out var value) && value;
         public void SetTrigger(string name) => lastTrigger = name;
         internal override Component Clone() => new Animator();
     }
