@@ -18,7 +18,7 @@ namespace UnityEngine
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static string requestedScene;
         static int frame;
-        internal static double scaledTime;
+        static double scaledTime;
 
         public static string SceneName { get; private set; }
         public static float SecondsPlayed { get; private set; }
@@ -70,9 +70,9 @@ namespace UnityEngine
             Time.deltaTime = seconds * Time.timeScale;
             scaledTime += Time.deltaTime;
             Input.NextFrame();
-            foreach (var b in Find<MonoBehaviour>().ToList()) Awake(b);
             foreach (var b in Find<MonoBehaviour>().Where(b => !b.started).ToList())
             {
+                Awake(b);
                 b.started = true;
                 if (Call(b, "Start") is IEnumerator routine) StartCoroutine(b, routine);
             }
