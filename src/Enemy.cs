@@ -284,15 +284,15 @@ public class Enemy : MonoBehaviour
                 break;
             case State.Damaging:
                 // Knockback turns at twice the running speed until the random 1 to 3 second
-                // recovery ends.
+                // recovery ends; a creature never sent anywhere goes back to Idle.
                 parent.transform.rotation = Quaternion.Slerp(parent.transform.rotation, back, Time.deltaTime * speed * 2);
 
                 damageTimeDelta += Time.deltaTime;
                 if (damageTimeDelta >= randomTimeToContinueAttack)
                 {
                     damageTimeDelta = 0;
-                    state = State.Running;
-                    animator.SetBool("Running", true);
+                    state = destination != null ? State.Running : State.Idle;
+                    animator.SetBool("Running", destination != null);
                 }
                 break;
         }

@@ -207,6 +207,11 @@ public class JobTests
         Assert.Equal(6, EnemySpawner.currentScoutsCount);
         var spawner = Object.FindObjectsOfType<EnemySpawner>().Single(s => s.transform.eulerAngles.z == 270);
         Assert.All(Creatures().Where(e => e.enemySpawner == spawner), e => Assert.Same(hero.actualTransform, e.destination));
+
+        var idle = Creatures().First(e => e.state == Enemy.State.Idle);
+        idle.Damage(10);
+        Assert.DoesNotContain("exception", Printed(() => Scenes.Run(3)));
+        Assert.Equal(Enemy.State.Idle, idle.state);
     }
 
     [Fact]
