@@ -106,7 +106,9 @@ public class StartInterface : MonoBehaviour {
 			Application.Quit();
 			break;
 		}
-		// Runs after the switch for any index, including after Application.Quit.
-		playerAction.gameStart();
+		// Runs after the switch for any index but quit.
+		if (actionIndex != 1) {
+			playerAction.gameStart();
+		}
 	}
 }
