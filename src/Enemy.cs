@@ -117,8 +117,8 @@ public class Enemy : MonoBehaviour
         animator.SetBool("Waiting", false);
         animator.SetBool("Attacking", false);
         // With no destination yet the creature stays Waiting, since Running would dereference a
-        // null destination in Update.
-        if (destination != null)
+        // null destination in Update; a creature hurt or killed meanwhile keeps that state.
+        if (destination != null && state == State.Waiting)
         {
             state = State.Running;
         }
