@@ -94,6 +94,9 @@ public class Enemy : MonoBehaviour
 
     void OnTriggerExit2D(Collider2D other)
     {
+        // A creature knocked back or killed off the monument still clears the monument alert.
+        if ((state == State.Dying || state == State.Damaging) && other.gameObject.CompareTag("Obelisk"))
+            PlayerAction.Instance.ObeliskAtackedEvent(false);
         if (state == State.Dying || state == State.Damaging || state == State.Waiting)
             return;
 
