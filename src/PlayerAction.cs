@@ -201,6 +201,10 @@ public class PlayerAction : MonoBehaviour {
 			es.AllowSpawn(true);
 		}
 
+		// A voice line's dip still running is stopped before this one starts.
+		if (fightSoundOffFor != null) {
+			StopCoroutine(fightSoundOffFor);
+		}
 		// The fight music dip lasts half a second longer than the line, matching the delay before
 		// it plays.
 		fightSoundOffFor = StartCoroutine(FightSoundOffFor(IMissTheTasteOfBlood.length + 0.5f));
