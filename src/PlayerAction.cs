@@ -736,6 +736,12 @@ public class PlayerAction : MonoBehaviour {
 		animFrame = 0;
 		gameInterface.SelectHead(1);
 		UnderWater = false;
+		// A death under water or in a dive or ascent brings the hero back on the surface.
+		GoingUnderWather = false;
+		transform.GetChild(0).gameObject.SetActive(true);
+		transform.GetChild(1).localPosition = new Vector3(0, 15f, 0);
+		transform.GetChild(1).localEulerAngles = new Vector3(0, 0, 0);
+		boxCollider.size = formValueReference[actualFormIndex].ColliderSize;
 		respawn = true;
 	}
 

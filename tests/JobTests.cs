@@ -165,18 +165,26 @@ public class JobTests
         Scenes.Run(1);
         Assert.True(hero.UnderWater);
         Assert.Equal(AnimationType.Swimming, hero.animationType);
+        hero.Damage(50);
+        float health = hero._health;
+        Scenes.Run(1);
+        Assert.Equal(health + 4, hero._health, 0.1);
         Scenes.Hold("S", 3);
         Assert.True(hero.bottonLocked);
         Assert.InRange(swimmer.localPosition.y, 12.5f, 13.5f);
         Scenes.Hold("A", 1);
         Assert.True(hero.leftLocked);
-        hero.Damage(50);
-        float health = hero._health;
-        Scenes.Run(1);
-        Assert.Equal(health + 4, hero._health, 0.1);
         Scenes.Hold("W", 3);
         Assert.False(hero.UnderWater);
         Assert.Equal(15, swimmer.localPosition.y);
+
+        Scenes.Hold("S", 0.1f);
+        hero.Damage(1000);
+        Scenes.Run(8);
+        Assert.True(hero.transform.GetChild(0).gameObject.activeSelf);
+        Assert.Equal(2, hero.GetComponent<BoxCollider2D>().size.x);
+        Scenes.Hold("A", 0.4f);
+        Assert.Equal(10, Angle(hero), 1);
     }
 
     [Fact]
