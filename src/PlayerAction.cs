@@ -51,6 +51,8 @@ public class PlayerAction : MonoBehaviour {
 	[Space(8)]
 	public float animFrame;
 	public int actualAnimIndex;
+	// The form whose clip actualAnimIndex points at; it starts as actualFormIndex's default.
+	private int animFormIndex = 1;
 	public AnimationType _animationType;
 
 	[Space(8)]
@@ -146,10 +148,11 @@ public class PlayerAction : MonoBehaviour {
 	public AnimationType animationType {
 		get { return _animationType; }
 		set {
-			// Re-setting the same type does nothing, so a looping animation is not restarted each
-			// frame by the input code.
-			if (_animationType != value) {
+			// Re-setting the same type in the same form does nothing, so a looping animation is not
+			// restarted each frame by the input code; a form switch picks the new form's clip.
+			if (_animationType != value || animFormIndex != actualFormIndex) {
 				_animationType = value;
+				animFormIndex = actualFormIndex;
 				animFrame = 0;
 				var animations = new List<int>();
 				for (int x = 0; x < formValueReference[actualFormIndex].Animations.Length; x++) {

@@ -118,10 +118,13 @@ public class JobTests
     {
         var hero = Game();
         var collider = hero.GetComponent<BoxCollider2D>();
+        var fox = hero.formValueReference[0];
+        fox.Animations = fox.Animations.Reverse().ToArray();
         Scenes.Hold("1", 0.5f);
         Assert.Equal(0, hero.actualFormIndex);
         Assert.Equal(1, collider.size.x);
         Assert.Equal(AnimationType.Indle, hero.animationType);
+        Assert.Equal(AnimationType.Indle, fox.Animations[hero.actualAnimIndex].animationType);
         Assert.Equal(new[] { 1, 0.5f, 0.5f }, Hud().Head.Select(h => h.GetComponent<Image>().color.a));
         Assert.True(Camera.main.orthographicSize < 10);
         Scenes.Hold("3", 0.1f);
