@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using SceneManagement = UnityEngine.SceneManagement.SceneManager;
+using UnityEngine.SceneManagement;
 
 public class IntroSC : MonoBehaviour {
 
@@ -18,7 +18,7 @@ public class IntroSC : MonoBehaviour {
             GetComponent<Image>().color -= new Color(0, 0, 0, 0.01f);
             yield return null;
         }
-        SceneManagement.LoadScene("default");
+        SceneManager.LoadScene("default");
 	}
 
 

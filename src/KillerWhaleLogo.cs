@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using SceneManagement = UnityEngine.SceneManagement.SceneManager;
+using UnityEngine.SceneManagement;
 
 public class KillerWhaleLogo : MonoBehaviour {
 
@@ -23,7 +23,7 @@ public class KillerWhaleLogo : MonoBehaviour {
             GetComponent<Image>().color -= new Color(0, 0, 0, 0.01f);
             yield return null;
         }
-        SceneManagement.LoadScene("Intro");
+        SceneManager.LoadScene("Intro");
 	}
 
 
