@@ -615,21 +615,21 @@ public class PlayerAction : MonoBehaviour {
 		attackTimeDelta += time;
 		if (attackTimeDelta >= attackTime) {
 			attackTimeDelta = 0;
-			var cache = false;
+			var hitAnyEnemy = false;
 			if (enemies.Count > 0) {
 				foreach (var e in enemies) {
 					if (e != null) {
 						// Only enemies on the facing side are hit; the side is the sign of the z
 						// cross product of hero and enemy positions.
 						if (isMovingLeft && Vector3.Cross(actualTransform.position, e.transform.position).z >= 0f || !isMovingLeft && Vector3.Cross(actualTransform.position, e.transform.position).z <= 0f) {
-							cache = true;
+							hitAnyEnemy = true;
 							e.Damage(damagePerTime);
 						}
 					}
 				}
 			}
 			// Hits play a swipe or hit sound (30% / 70%) and a 30% roar; misses only swipe.
-			if (cache) {
+			if (hitAnyEnemy) {
 				float random = Random.Range(0f, 100f);
 				if (random <= 30f)
 					SoundManager.Instance.PlayRandomSoundIfCan("woosh", 1, 3);
