@@ -60,12 +60,12 @@ public class EnemySpawner : MonoBehaviour
 
         float randomOffset = Random.Range(15f, 30f);
 
-        Enemy mobs = mob.GetComponentInChildren<Enemy>();
-        mobs.Init(this);
-        mobs.Move(PlayerAction.Instance.transform.eulerAngles.z + randomOffset);
-        enemies.Add(mobs);
+        Enemy enemy = mob.GetComponentInChildren<Enemy>();
+        enemy.Init(this);
+        enemy.Move(PlayerAction.Instance.transform.eulerAngles.z + randomOffset);
+        enemies.Add(enemy);
 
-        mobs.SendTo(PlayerAction.Instance.actualTransform);
+        enemy.SendTo(PlayerAction.Instance.actualTransform);
     }
 
     void Update()
@@ -122,10 +122,10 @@ public class EnemySpawner : MonoBehaviour
 
         float randomOffset = Random.Range(-10f, 10f);
 
-        Enemy mobs = mob.GetComponentInChildren<Enemy>();
-        mobs.Init(this);
-        mobs.Move(transform.eulerAngles.z + randomOffset);
-        enemies.Add(mobs);
+        Enemy enemy = mob.GetComponentInChildren<Enemy>();
+        enemy.Init(this);
+        enemy.Move(transform.eulerAngles.z + randomOffset);
+        enemies.Add(enemy);
 
         CheckSpawnNewEnemies();
     }
