@@ -681,7 +681,7 @@ public class PlayerAction : MonoBehaviour {
 		}
 		// Damage is scaled by the current form; the flags below make sure only one death sequence
 		// starts.
-		health -= damage *formValueReference[actualFormIndex].DamageScale; ;
+		health -= damage *formValueReference[actualFormIndex].DamageScale;
 		if (!respawn && !isDying && health <= 0) {
 			isDying = true;
 			StartCoroutine(Respawn());
